@@ -161,7 +161,7 @@ namespace volume
                 Newvol = 0.0f;
             }
 
-             UpdateUI(Newvol);
+             UpdateUI(Newvol, mute);
              device.AudioEndpointVolume.MasterVolumeLevelScalar = Newvol;
 
                     // The default endpoint and the active list are fetched again, so a default
@@ -202,54 +202,54 @@ namespace volume
            // (0..16) gets its own bar. For example, 0.5 lies between 0.46875 and 0.53125 and shows
            // bar 9.
            if (RealVolume < 0.03125f)
-               this.BackgroundImage = global::volume.Properties.Resources.OSD_Volome_bar_1_g;
+               this.BackgroundImage = global::volume.Properties.Resources.volume00000;
            else
                if (RealVolume < 0.09375f)
-                   this.BackgroundImage = global::volume.Properties.Resources.OSD_Volome_bar_2_g;
+                   this.BackgroundImage = global::volume.Properties.Resources.volume00625;
                else
                    if (RealVolume < 0.15625f)
-                       this.BackgroundImage = global::volume.Properties.Resources.OSD_Volome_bar_3_g;
+                       this.BackgroundImage = global::volume.Properties.Resources.volume01250;
                    else
                        if (RealVolume < 0.21875f)
-                           this.BackgroundImage = global::volume.Properties.Resources.OSD_Volome_bar_4_g;
+                           this.BackgroundImage = global::volume.Properties.Resources.volume01875;
                        else
                            if (RealVolume < 0.28125f)
-                               this.BackgroundImage = global::volume.Properties.Resources.OSD_Volome_bar_5_g;
+                               this.BackgroundImage = global::volume.Properties.Resources.volume02500;
                            else
                                if (RealVolume < 0.34375f)
-                                   this.BackgroundImage = global::volume.Properties.Resources.OSD_Volome_bar_6_g;
+                                   this.BackgroundImage = global::volume.Properties.Resources.volume03125;
                                else
                                    if (RealVolume < 0.40625f)
-                                       this.BackgroundImage = global::volume.Properties.Resources.OSD_Volome_bar_7_g;
+                                       this.BackgroundImage = global::volume.Properties.Resources.volume03750;
                                    else
                                        if (RealVolume < 0.46875f)
-                                           this.BackgroundImage = global::volume.Properties.Resources.OSD_Volome_bar_8_g;
+                                           this.BackgroundImage = global::volume.Properties.Resources.volume04375;
                                        else
                                            if (RealVolume < 0.53125f)
-                                               this.BackgroundImage = global::volume.Properties.Resources.OSD_Volome_bar_9_g;
+                                               this.BackgroundImage = global::volume.Properties.Resources.volume05000;
                                            else
                                                if (RealVolume < 0.59375f)
-                                                   this.BackgroundImage = global::volume.Properties.Resources.OSD_Volome_bar_10_g;
+                                                   this.BackgroundImage = global::volume.Properties.Resources.volume05625;
                                                else
                                                    if (RealVolume < 0.65625f)
-                                                       this.BackgroundImage = global::volume.Properties.Resources.OSD_Volome_bar_11_g;
+                                                       this.BackgroundImage = global::volume.Properties.Resources.volume06250;
                                                    else
                                                        if (RealVolume < 0.71875f)
-                                                           this.BackgroundImage = global::volume.Properties.Resources.OSD_Volome_bar_12_g;
+                                                           this.BackgroundImage = global::volume.Properties.Resources.volume06875;
                                                        else
                                                            if (RealVolume < 0.78125f)
-                                                               this.BackgroundImage = global::volume.Properties.Resources.OSD_Volome_bar_13_g;
+                                                               this.BackgroundImage = global::volume.Properties.Resources.volume07500;
                                                            else
                                                                if (RealVolume < 0.84375f)
-                                                                   this.BackgroundImage = global::volume.Properties.Resources.OSD_Volome_bar_14_g;
+                                                                   this.BackgroundImage = global::volume.Properties.Resources.volume08125;
                                                                else
                                                                    if (RealVolume < 0.90625f)
-                                                                       this.BackgroundImage = global::volume.Properties.Resources.OSD_Volome_bar_15_g;
+                                                                       this.BackgroundImage = global::volume.Properties.Resources.volume08750;
                                                                    else
                                                                        if (RealVolume < 0.96875f)
-                                                                           this.BackgroundImage = global::volume.Properties.Resources.OSD_Volome_bar_16_g;
+                                                                           this.BackgroundImage = global::volume.Properties.Resources.volume09375;
                                                                        else
-                                                                           this.BackgroundImage = global::volume.Properties.Resources.OSD_Volome_bar_17_g;
+                                                                           this.BackgroundImage = global::volume.Properties.Resources.volume10000;
 
            // Each change restarts the countdown and makes the form fully opaque again, so the
            // display stays up for another 3 s.
