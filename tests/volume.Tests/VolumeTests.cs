@@ -168,8 +168,7 @@ namespace volume.Tests {
         /// <summary>Replaces the devices file whole, as a mixer would.</summary>
         private void Write(params string[] lines) {
             File.WriteAllLines(devices + ".edit", lines);
-            File.Copy(devices + ".edit", devices, true);
-            File.Delete(devices + ".edit");
+            File.Replace(devices + ".edit", devices, null);
         }
 
         /// <summary>The output's level and mute, as the devices file holds them.</summary>
