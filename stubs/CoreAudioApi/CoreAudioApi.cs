@@ -193,22 +193,21 @@ namespace CoreAudioApi {
         }
 
         internal static Line Find(string id) {
-            foreach (Line line in Read()) {
-                if (line.Id == id) {
-                    return line;
-                }
+            return Find(Read(), id);
+        }
+
+        private static Line Find(List<Line> lines, string id) {
+            Line line = lines.Find(l => l.Id == id);
+            if (line == null) {
+                throw new InvalidOperationException("devices file: no output \"" + id + "\"");
             }
-            throw new InvalidOperationException("devices file: no output \"" + id + "\"");
+            return line;
         }
 
         /// <summary>Changes one output and replaces the file at once, so no reader sees half of it.</summary>
         internal static void Change(string id, Action<Line> change) {
             List<Line> lines = Read();
-            Line line = lines.Find(l => l.Id == id);
-            if (line == null) {
-                throw new InvalidOperationException("devices file: no output \"" + id + "\"");
-            }
-            change(line);
+            change(Find(lines, id));
             string temp = Path + ".new";
             File.WriteAllLines(temp, lines.ConvertAll(l => l.ToString()));
             File.Replace(temp, Path, null);

@@ -34,12 +34,13 @@ static Window find_titled(Display *display, Window w, const char *title)
 intptr_t FindWindow(const char *class_name, const char *window_name)
 {
     Display *display = XOpenDisplay(NULL);
-    Window found;
+    Window found = 0;
 
     (void)class_name;
-    if (!display || !window_name)
-        return display ? (XCloseDisplay(display), 0) : 0;
-    found = find_titled(display, DefaultRootWindow(display), window_name);
+    if (!display)
+        return 0;
+    if (window_name)
+        found = find_titled(display, DefaultRootWindow(display), window_name);
     XCloseDisplay(display);
     return (intptr_t)found;
 }
