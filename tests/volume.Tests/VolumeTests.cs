@@ -63,8 +63,7 @@ namespace volume.Tests {
 
         [Fact]
         public void PictureShowsTheLevelThenClosesByItself() {
-            Process picture = Start("0", "0");
-            WaitUntil(() => FindWindow(null, Title) != IntPtr.Zero);
+            Process picture = StartPicture("0", "0");
             WaitUntil(() => ScreenCentre() == Pixel(Properties.Resources.volume05000));
             Assert.True(picture.WaitForExit(6000), "the picture did not close by itself");
             Assert.Equal(IntPtr.Zero, FindWindow(null, Title));
@@ -98,8 +97,7 @@ namespace volume.Tests {
 
         [Fact]
         public void RepeatPressStepsTheRunningPictureAndAllActiveOutputsFollow() {
-            Process first = Start("0", "1");
-            WaitUntil(() => FindWindow(null, Title) != IntPtr.Zero);
+            Process first = StartPicture("0", "1");
             Run("0", "1");
             Assert.False(first.HasExited);
             Assert.True(first.WaitForExit(10000));
@@ -110,8 +108,7 @@ namespace volume.Tests {
 
         [Fact]
         public void MixerChangeIsCopiedToTheOtherActiveOutputs() {
-            Process picture = Start("0", "0");
-            WaitUntil(() => FindWindow(null, Title) != IntPtr.Zero);
+            Process picture = StartPicture("0", "0");
             Write("speakers 0.875 unmuted active", "headphones 0.25 unmuted active", "hdmi 0.75 unmuted inactive");
             WaitUntil(() => Output("headphones") == "0.875 unmuted");
             Assert.Equal("0.75 unmuted", Output("hdmi"));
@@ -123,10 +120,9 @@ namespace volume.Tests {
 
         [Fact]
         public void QuickSettingBarIsToldThePercentage() {
-            Process bar = Start(Path.Combine(Folder, "QuickSettingBar.exe"));
+            Process bar = Mono(Path.Combine(Folder, "QuickSettingBar.exe"));
             WaitUntil(() => FindWindow(null, "QuickSetting Bar") != IntPtr.Zero);
-            Process first = Start("0", "1");
-            WaitUntil(() => FindWindow(null, Title) != IntPtr.Zero);
+            Process first = StartPicture("0", "1");
             Run("0", "1");
             Assert.True(first.WaitForExit(10000));
             bar.Kill();
@@ -182,12 +178,22 @@ namespace volume.Tests {
             return null;
         }
 
-        private Process Start(params string[] args) {
-            string program = args.Length > 0 && args[0].EndsWith(".exe") ? args[0] : Path.Combine(Folder, "volume.exe") + " " + string.Join(" ", args);
-            ProcessStartInfo info = new ProcessStartInfo("mono", program) { UseShellExecute = false, RedirectStandardOutput = true };
+        private Process Mono(string arguments) {
+            ProcessStartInfo info = new ProcessStartInfo("mono", arguments) { UseShellExecute = false, RedirectStandardOutput = true };
             Process process = Process.Start(info);
             started.Add(process);
             return process;
+        }
+
+        private Process Start(params string[] args) {
+            return Mono(Path.Combine(Folder, "volume.exe") + " " + string.Join(" ", args));
+        }
+
+        /// <summary>Starts volume.exe and waits until its picture is up.</summary>
+        private Process StartPicture(params string[] args) {
+            Process picture = Start(args);
+            WaitUntil(() => FindWindow(null, Title) != IntPtr.Zero);
+            return picture;
         }
 
         private void Run(params string[] args) {
