@@ -165,9 +165,12 @@ namespace volume
              device.AudioEndpointVolume.MasterVolumeLevelScalar = Newvol;
 
                     // The default endpoint and the active list are fetched again, so a default
-                    // that changed since startup is picked up.
+                    // that changed since startup is picked up; the notification handler moves
+                    // to the new endpoint object.
                     MMDeviceEnumerator devcolle = new MMDeviceEnumerator();
+                     device.AudioEndpointVolume.OnVolumeNotification -= new AudioEndpointVolumeNotificationDelegate(AudioEndpointVolume_OnVolumeNotification);
                      device = devcolle.GetDefaultAudioEndpoint(EDataFlow.eRender, ERole.eMultimedia);
+                     device.AudioEndpointVolume.OnVolumeNotification += new AudioEndpointVolumeNotificationDelegate(AudioEndpointVolume_OnVolumeNotification);
                     devcollet = devcolle.EnumerateAudioEndPoints(EDataFlow.eRender, EDeviceState.DEVICE_STATE_ACTIVE);
                     // Finds the default's position so it is skipped below. If the default is not
                     // in the list, getindex keeps its earlier value.
