@@ -84,7 +84,7 @@ namespace volume {
             // Restarting the countdown keeps the picture up while presses or mixer changes keep
             // arriving.
             this.showticking = 0;
-            base.Opacity = 1.0;
+            this.Opacity = 1.0;
             this.Invalidate();
         }
     }
