@@ -19,7 +19,7 @@ namespace volume {
                 // If an instance is already showing, hand it the press and exit so only one
                 // picture is on screen. The running instance reads only the step.
                 if (hWnd.ToInt32() != 0) {
-                    PostMessage(hWnd, 0x431, int.Parse(args[0]), int.Parse(args[1]));
+                    PostMessage(hWnd, WM_VOLUME_BY_HOTKEY_REPEAT, int.Parse(args[0]), int.Parse(args[1]));
                 } else {
                     int mute = int.Parse(args[0]);
                     int num = int.Parse(args[1]);
