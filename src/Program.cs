@@ -22,46 +22,46 @@ namespace volume {
                     PostMessage(hWnd, WM_VOLUME_BY_HOTKEY_REPEAT, int.Parse(args[0]), int.Parse(args[1]));
                 } else {
                     int mute = int.Parse(args[0]);
-                    int num = int.Parse(args[1]);
+                    int step = int.Parse(args[1]);
                     Application.EnableVisualStyles();
                     Application.SetCompatibleTextRenderingDefault(false);
-                    volume o = new volume();
-                    float f = 0f;
-                    float masterVolumeLevelScalar = o.device.AudioEndpointVolume.MasterVolumeLevelScalar;
-                    bool setMute = o.device.AudioEndpointVolume.Mute;
+                    volume form = new volume();
+                    float level;
+                    float masterVolumeLevelScalar = form.device.AudioEndpointVolume.MasterVolumeLevelScalar;
+                    bool muted = form.device.AudioEndpointVolume.Mute;
                     // The toggle comes first, then a nonzero step clears mute again: "1 1" on an
                     // unmuted output ends unmuted and one sixteenth louder.
                     if (mute == 1) {
-                        if (setMute) {
-                            setMute = o.device.AudioEndpointVolume.Mute = false;
+                        if (muted) {
+                            muted = form.device.AudioEndpointVolume.Mute = false;
                         } else {
-                            setMute = o.device.AudioEndpointVolume.Mute = true;
+                            muted = form.device.AudioEndpointVolume.Mute = true;
                         }
                     }
-                    if (num > 0) {
-                        if (setMute) {
-                            setMute = o.device.AudioEndpointVolume.Mute = false;
+                    if (step > 0) {
+                        if (muted) {
+                            muted = form.device.AudioEndpointVolume.Mute = false;
                         }
-                        f = masterVolumeLevelScalar + 0.0625f;
-                    } else if (num < 0) {
-                        if (setMute) {
-                            setMute = o.device.AudioEndpointVolume.Mute = false;
+                        level = masterVolumeLevelScalar + 0.0625f;
+                    } else if (step < 0) {
+                        if (muted) {
+                            muted = form.device.AudioEndpointVolume.Mute = false;
                         }
-                        f = masterVolumeLevelScalar - 0.0625f;
+                        level = masterVolumeLevelScalar - 0.0625f;
                     } else {
-                        f = masterVolumeLevelScalar;
+                        level = masterVolumeLevelScalar;
                     }
-                    if (f > 1f) {
-                        f = 1f;
-                    } else if (f < 0f) {
-                        f = 0f;
+                    if (level > 1f) {
+                        level = 1f;
+                    } else if (level < 0f) {
+                        level = 0f;
                     }
-                    o.UpdateUI(f, setMute);
-                    o.ShowTicking = 0;
+                    form.UpdateUI(level, muted);
+                    form.ShowTicking = 0;
                     // Only the default output is written here; ReEntryUIAgain is what copies a
                     // level to the other outputs.
-                    o.device.AudioEndpointVolume.MasterVolumeLevelScalar = f;
-                    Application.Run(o);
+                    form.device.AudioEndpointVolume.MasterVolumeLevelScalar = level;
+                    Application.Run(form);
                 }
             }
         }
