@@ -96,7 +96,7 @@ namespace volume
             {
                 // An lParam of 0 means no step: ReEntryUIAgain keeps the current level, redraws
                 // the bar and copies it to the other outputs.
-                PostMessage(hWndOfQSMenu, WM_VOLUME_BY_MIXER, (int)0, (int)0);
+                PostMessage(hWndOfQSMenu, WM_VOLUME_BY_MIXER, 0, 0);
             }
         }
 
@@ -268,9 +268,9 @@ namespace volume
               {
                   // Converts the level to 0..100 by truncation. For example, 0.5 gives 50 and 1.0
                   // gives 100 (100.5 truncated).
-                  int vali = (int)((Volvalue) * 100.5);
-                  // wParam 7 is the same value as VOLUME, and lParam carries the percentage.
-                  PostMessage(hWndOfQSMenu, WM_QSMENU, (int)7, (int)vali);
+                  int vali = (int)(Volvalue * 100.5);
+                  // lParam carries the percentage.
+                  PostMessage(hWndOfQSMenu, WM_QSMENU, VOLUME, vali);
               } 
         }
        #endregion
