@@ -16,7 +16,7 @@ namespace volume
         public MMDevice device;
         public MMDevice device2;
         MMDeviceCollection devcollet;
-        int getindex;
+        int defaultIndex;
 
 
         #region UI Functions
@@ -74,7 +74,7 @@ namespace volume
                 device2 = devcollet[i];
                 if (device2.ID == device.ID)
                 {
-                    getindex = i;
+                    defaultIndex = i;
                     break;
                 }
             }
@@ -91,12 +91,12 @@ namespace volume
             // The title searched for is this form's own Text, so the notification is routed back
             // to this window. Posting rather than calling runs the work through the form's message
             // loop.
-            IntPtr hWndOfQSMenu = FindWindow(null, "_hVolume_UI_for_Tag_");
-            if (hWndOfQSMenu.ToInt32() != 0)
+            IntPtr hWndOfVolume = FindWindow(null, "_hVolume_UI_for_Tag_");
+            if (hWndOfVolume.ToInt32() != 0)
             {
                 // An lParam of 0 means no step: ReEntryUIAgain keeps the current level, redraws
                 // the bar and copies it to the other outputs.
-                PostMessage(hWndOfQSMenu, WM_VOLUME_BY_MIXER, 0, 0);
+                PostMessage(hWndOfVolume, WM_VOLUME_BY_MIXER, 0, 0);
             }
         }
 
@@ -116,7 +116,7 @@ namespace volume
 
         
 
-       private void ReEntryUIAgain(int NewVolume)
+       private void ReEntryUIAgain(int step)
         {
             float Vol = device.AudioEndpointVolume.MasterVolumeLevelScalar;
             bool mute = device.AudioEndpointVolume.Mute;
@@ -125,7 +125,7 @@ namespace volume
 
             float Newvol;
 
-            if (NewVolume > 0)
+            if (step > 0)
             {
                     // Any nonzero step unmutes. A zero step leaves mute as it is.
                     if (mute == true)
@@ -136,7 +136,7 @@ namespace volume
                     // One step is 1/16, so 16 steps span 0 to 1. For example, 0.5 becomes 0.5625.
                     Newvol = Vol + 0.0625f;
             }
-            else if (NewVolume < 0)
+            else if (step < 0)
             {
                     if (mute == true)
                     {
@@ -167,19 +167,19 @@ namespace volume
                     // The default endpoint and the active list are fetched again, so a default
                     // that changed since startup is picked up; the notification handler moves
                     // to the new endpoint object.
-                    MMDeviceEnumerator devcolle = new MMDeviceEnumerator();
+                    MMDeviceEnumerator devEnum = new MMDeviceEnumerator();
                      device.AudioEndpointVolume.OnVolumeNotification -= new AudioEndpointVolumeNotificationDelegate(AudioEndpointVolume_OnVolumeNotification);
-                     device = devcolle.GetDefaultAudioEndpoint(EDataFlow.eRender, ERole.eMultimedia);
+                     device = devEnum.GetDefaultAudioEndpoint(EDataFlow.eRender, ERole.eMultimedia);
                      device.AudioEndpointVolume.OnVolumeNotification += new AudioEndpointVolumeNotificationDelegate(AudioEndpointVolume_OnVolumeNotification);
-                    devcollet = devcolle.EnumerateAudioEndPoints(EDataFlow.eRender, EDeviceState.DEVICE_STATE_ACTIVE);
+                    devcollet = devEnum.EnumerateAudioEndPoints(EDataFlow.eRender, EDeviceState.DEVICE_STATE_ACTIVE);
                     // Finds the default's position so it is skipped below. If the default is not
-                    // in the list, getindex keeps its earlier value.
+                    // in the list, defaultIndex keeps its earlier value.
                     for (int i = 0; i < devcollet.Count; i++)
                     {
                         device2 = devcollet[i];
                         if (device2.ID == device.ID)
                         {
-                            getindex = i;
+                            defaultIndex = i;
                             break;
                         }
                     }
@@ -187,7 +187,7 @@ namespace volume
                     // Every other active output gets the same level.
                     for (int j = 0; j < devcollet.Count; j++)
                     {
-                        if (j != getindex)
+                        if (j != defaultIndex)
                         {
                             devcollet[j].AudioEndpointVolume.MasterVolumeLevelScalar = Newvol;
                         }
@@ -268,9 +268,9 @@ namespace volume
               {
                   // Converts the level to 0..100 by truncation. For example, 0.5 gives 50 and 1.0
                   // gives 100 (100.5 truncated).
-                  int vali = (int)(Volvalue * 100.5);
+                  int percent = (int)(Volvalue * 100.5);
                   // lParam carries the percentage.
-                  PostMessage(hWndOfQSMenu, WM_QSMENU, VOLUME, vali);
+                  PostMessage(hWndOfQSMenu, WM_QSMENU, VOLUME, percent);
               } 
         }
        #endregion
